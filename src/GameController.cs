@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; has no behaviour.
+/// </summary>
+public class GameController : MonoBehaviour {
+}
