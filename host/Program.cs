@@ -45,8 +45,7 @@ public static class Program
             "mouse" when words.Length < 3 || !float.TryParse(words[1], out _) => "usage: mouse X N",
             "start" or "story" or "back" when !menu => "that button is on the main menu",
             "restart" or "menu" when !gameOver => "that button is on the game-over menu",
-            "left" or "right" or "mouse" or "attack" or "hide" or "wait" or "start" or "story" or "back" or "quit" or "restart" or "menu" => null,
-            _ => Help
+            _ => null
         };
         if (misfit != null) return misfit;
         switch (words[0])
@@ -82,7 +81,7 @@ public static class Program
                 plot.GoBack();
                 break;
             case "quit":
-                if (menu) menu.QuitGame(); else player.QuitGame();
+                if (menu) menu.QuitGame(); else if (player) player.QuitGame(); else Application.Quit();
                 break;
             case "restart":
                 player.Restart();
@@ -90,6 +89,8 @@ public static class Program
             case "menu":
                 player.ToMainMenu();
                 break;
+            default:
+                return Help;
         }
         // A button's scene load takes a frame, and the new scene's start another.
         if (words[0] is "start" or "story" or "back" or "quit" or "restart" or "menu") Run(2);

@@ -40,8 +40,8 @@ public static class Scenes
         Label("Highscore", null);
         Make("Menu").AddComponent<MaineMenuButtonManager>();
         var plot = Make("Plot", null, 0, 2000, 0, typeof(RectTransform));
-        plot.AddComponent<PlotCtrl>().plots = Enumerable.Range(1, 6)
-            .Select(i => Label("Part" + i, plot.transform, "Story part " + i + ": the villain's past, chapter " + i + ".").transform).ToArray();
+        plot.AddComponent<PlotCtrl>().plots = Enumerable.Range(0, 6)
+            .Select(i => Label("Part" + i, plot.transform, "Story part " + i + ": a page of the villain's past.").transform).ToArray();
     }
 
     public static void Jungle()

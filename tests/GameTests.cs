@@ -75,10 +75,10 @@ public class GameTests : IDisposable
     {
         Launch("plots\t 0 1 4");
         var shown = Program.Command("story");
+        Assert.Contains("Story part 0:", shown);
         Assert.Contains("Story part 1:", shown);
-        Assert.Contains("Story part 2:", shown);
-        Assert.Contains("Story part 5:", shown);
-        Assert.DoesNotContain("Story part 3:", shown);
+        Assert.Contains("Story part 4:", shown);
+        Assert.DoesNotContain("Story part 2:", shown);
         Assert.DoesNotContain("Story part", Program.Command("back"));
     }
 

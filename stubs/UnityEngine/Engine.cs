@@ -43,10 +43,16 @@ namespace UnityEngine
             Time.deltaTime = frame * Time.timeScale;
             Time.now += Time.deltaTime;
             foreach (var b in InScene<MonoBehaviour>()) Awake(b);
-            foreach (var s in InScene<AudioSource>())
-                if (!s.woken && (s.woken = true) && s.playOnAwake) s.Play();
-            foreach (var b in InScene<MonoBehaviour>())
-                if (!b.started && !b.gone && (b.started = true)) Send(b, "Start");
+            foreach (var s in InScene<AudioSource>().Where(s => !s.woken))
+            {
+                s.woken = true;
+                if (s.playOnAwake) s.Play();
+            }
+            foreach (var b in InScene<MonoBehaviour>().Where(b => !b.started))
+            {
+                b.started = true;
+                if (!b.gone) Send(b, "Start");
+            }
             for (fixedTime += Time.deltaTime; fixedTime > frame - 0.0001f; fixedTime -= frame)
             {
                 Broadcast("FixedUpdate");
@@ -83,7 +89,9 @@ namespace UnityEngine
 
         internal static void Awake(MonoBehaviour b)
         {
-            if (!b.awoken && (b.awoken = true)) Send(b, "Awake");
+            if (b.awoken) return;
+            b.awoken = true;
+            Send(b, "Awake");
         }
 
         internal static void Schedule(MonoBehaviour target, string method, float time, float rate) =>
