@@ -153,10 +153,10 @@ public static class Scenes
         if (skeleton)
         {
             var sounds = body.AddComponent<SkeletonAnimSounds>();
-            sounds.footStep = Sound(body, Clip("footstep", 0.2f));
-            sounds.axeClash = Sound(body, Clip("axe clash", 0.5f));
+            sounds.footStep = Sound(enemy, Clip("footstep", 0.2f));
+            sounds.axeClash = Sound(enemy, Clip("axe clash", 0.5f));
             animator.AddState("Attack", "Attack", 0.6f, (0.3f, "HitTouch"), (0.3f, "PlayAxeHit"));
-            animator.SetDefault("Walk", 1, (0.25f, "PlayFootStep"), (0.75f, "PlayFootStep"));
+            animator.SetDefault("Walk", 1, (0.5f, "PlayFootStep"));
         }
         return enemy;
     }
