@@ -108,8 +108,9 @@ public static class Program
         var seen = Object.FindObjectsOfType<Text>()
             .Where(t => t.enabled && t.text != "" && t.color.a > 0 && Mathf.Abs(t.transform.position.y) < 1000)
             .Select(t => " | \"" + t.text + "\"");
-        string status = SceneManager.GetActiveScene().name + " " + Time.time.ToString("0.00") + "s" + string.Concat(seen);
-        if (SceneManager.GetActiveScene().name != "Jungle") return status;
+        string scene = SceneManager.GetActiveScene().name;
+        string status = scene + " " + Time.time.ToString("0.00") + "s" + string.Concat(seen);
+        if (scene != "Jungle") return status;
         var villain = GameObject.Find("Villian");
         return status + (villain ? " | villain x=" + villain.transform.position.x.ToString("0.0") + " facing "
                 + (villain.transform.localScale.x < 0 ? "left" : "right") : " | no villain")

@@ -139,15 +139,18 @@ public static class Scenes
         Sound(enemy, Clip(name + " attack", 1));
         var body = Make("Body", enemy.transform);
         var animator = body.AddComponent<Animator>();
-        animator.AddState("Attack", "Attack", 0.6f, (0.3f, "HitTouch"));
+        animator.AddState("Attack", "Attack", 0.6f, skeleton
+            ? new[] { (0.3f, "HitTouch"), (0.3f, "PlayAxeHit") }
+            : new[] { (0.3f, "HitTouch") });
         var alive = enemy.AddComponent<AliveObject>();
         alive.animator = animator;
         alive.maxHp = hp;
         alive.armor = armor;
         enemy.AddComponent<MovementCtrl>().movementSpeed = 0.03f;
-        enemy.AddComponent<CombatCtrl>().attackLayers = 1 << Player;
+        var combat = enemy.AddComponent<CombatCtrl>();
+        combat.attackLayers = 1 << Player;
         var ai = enemy.AddComponent<Enemy>();
-        body.AddComponent<HitMoment>().combatCtrl = enemy.GetComponent<CombatCtrl>();
+        body.AddComponent<HitMoment>().combatCtrl = combat;
         alive.onGotKilled.AddListener(alive.DefaultOnKilledAction);
         alive.onDieAction.AddListener(skeleton ? ai.InstantDisappear : (UnityAction)alive.DefaultDieAction);
         if (skeleton)
@@ -155,7 +158,6 @@ public static class Scenes
             var sounds = body.AddComponent<SkeletonAnimSounds>();
             sounds.footStep = Sound(enemy, Clip("footstep", 0.2f));
             sounds.axeClash = Sound(enemy, Clip("axe clash", 0.5f));
-            animator.AddState("Attack", "Attack", 0.6f, (0.3f, "HitTouch"), (0.3f, "PlayAxeHit"));
             animator.SetDefault("Walk", 1, (0.5f, "PlayFootStep"));
         }
         return enemy;
