@@ -45,7 +45,7 @@ public class AliveObject : MonoBehaviour {
 	}
 
     public bool IsAllive(){
-        return hp > 0.01f;
+        return hp > 0.1f;
     }
 
     public void TakeDamage(float _dmg, int _dir){

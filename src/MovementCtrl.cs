@@ -32,7 +32,7 @@ public class MovementCtrl : MonoBehaviour {
         Bounds bnd = transform.GetComponent<Collider2D>().bounds;
         Vector3 pt = bnd.ClosestPoint(hit.point);
         Debug.Log(pt.x - hit.point.x);
-        return pt.x - hit.point.x;
+        return Mathf.Abs(pt.x - hit.point.x);
     }
 
     public void Move(float deltaX){

@@ -122,6 +122,10 @@ public class GameTests : IDisposable
         Assert.True(villain.localScale.x > 0);
         Wait(1);
         Assert.Equal(1.5f, Object.FindObjectOfType<CameraFollow>().transform.position.x, 1);
+        var wall = new GameObject("Wall") { layer = Scenes.Obstacle };
+        wall.AddComponent<BoxCollider2D>();
+        wall.transform.position = new Vector3(4, 1);
+        Assert.Equal(1.5f, villain.GetComponent<MovementCtrl>().DistToFrontObstacle(), 3);
     }
 
     [Fact]
