@@ -10,9 +10,9 @@ public class AliveObject : MonoBehaviour {
     public float hp;
     public float armor;
     public float maxHp = 100;
-    public UnityEngine.Events.UnityEvent onGotKilled;
-    public UnityEngine.Events.UnityEvent onDieAction;
-    public UnityEngine.Events.UnityEvent onTakingDmg;
+    public UnityEvent onGotKilled;
+    public UnityEvent onDieAction;
+    public UnityEvent onTakingDmg;
     public string dieAnimName = "Die";
     public Animator animator;
     public Vector2 inflictedInpuls = new Vector2(20, 0);

@@ -110,7 +110,7 @@ public class GoodGuyAI : MonoBehaviour {
     }
 
     public void OnGoodGuyDie(){
-        SoulCtrl soul = (Instantiate(soulPrefa) as GameObject).GetComponent<SoulCtrl>();
+        SoulCtrl soul = Instantiate(soulPrefa).GetComponent<SoulCtrl>();
         // Soul floats left or right at random.
         int dir = UnityEngine.Random.Range(0, 2) == 0 ? -1 : 1;
         if (dir < 0) MovementCtrl.RotateObj(soul.transform, -1);

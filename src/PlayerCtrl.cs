@@ -97,7 +97,7 @@ public class PlayerCtrl : MonoBehaviour {
 
     void SpawnSoul(){
         GameObject soul = GameObject.Find("SpawnerGoodGuysR").GetComponent<Spawner>().prefab.GetComponent<GoodGuyAI>().soulPrefa;
-        Transform ss = (Instantiate(soul) as GameObject).transform;
+        Transform ss = Instantiate(soul).transform;
         Vector3 randPos = transform.position;
         ss.GetComponentInChildren<Animator>().speed*=2.0f;
         randPos.x+= UnityEngine.Random.Range(-1, 1f);
@@ -136,8 +136,8 @@ public class PlayerCtrl : MonoBehaviour {
 
         GameObject.Find("Score").GetComponent<UnityEngine.UI.Text>().color = new Color(0,0,0,0);
 
-        gmOverMenu.transform.Find("Texts").Find("Highscore").GetComponent<UnityEngine.UI.Text>().text = "Highscore: " + PlayerPrefs.GetInt("highscore").ToString() + "s";
-        gmOverMenu.transform.Find("Texts").Find("Yourscore").GetComponent<UnityEngine.UI.Text>().text = "Your score: " + ((int)ScoreManager.controller.GetSaveScore()).ToString() + "s";
+        gmOverMenu.Find("Texts").Find("Highscore").GetComponent<UnityEngine.UI.Text>().text = "Highscore: " + PlayerPrefs.GetInt("highscore").ToString() + "s";
+        gmOverMenu.Find("Texts").Find("Yourscore").GetComponent<UnityEngine.UI.Text>().text = "Your score: " + ((int)ScoreManager.controller.GetSaveScore()).ToString() + "s";
         gmOverMenu.GetComponent<Animator>().SetTrigger("Appear");
     }
 
