@@ -50,12 +50,11 @@ public class AliveObject : MonoBehaviour {
 
     public void TakeDamage(float _dmg, int _dir){
         // Armor scales damage by 100/(100+armor): armor 50 takes 30 damage down to 20.
-        float inflictedDmg = 100 / (100 + armor);
-        float fddmg = _dmg * inflictedDmg;
-        hp -= fddmg;
+        float inflictedDmg = _dmg * (100 / (100 + armor));
+        hp -= inflictedDmg;
         // Knockback applies only to survivors, scaled by damage and hit side.
         if (hp <= 0) hp = 0;
-        else GetComponent<Rigidbody2D>().AddForce(inflictedInpuls * fddmg * _dir);
+        else GetComponent<Rigidbody2D>().AddForce(inflictedInpuls * inflictedDmg * _dir);
         onTakingDmg.Invoke();
     }
 

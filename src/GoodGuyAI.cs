@@ -63,8 +63,8 @@ public class GoodGuyAI : MonoBehaviour {
     }
 
     void GetRandomDirection(){
-        int [] rand = {-1, 1};
-        direction = rand[UnityEngine.Random.Range(0, 2)];
+        int [] dirs = {-1, 1};
+        direction = dirs[UnityEngine.Random.Range(0, 2)];
         timeInADirection = 0;
     }
 

@@ -6,9 +6,9 @@ using UnityEngine;
 public class MainMenuCameraFollow : MonoBehaviour {
 
 	void Update () {
-	    Camera cc = GetComponent<Camera>();  
-        Vector3 mousDir = cc.ScreenToWorldPoint (new Vector3(Input.mousePosition.x, Input.mousePosition.y, cc.nearClipPlane));
+	    Camera cam = GetComponent<Camera>();  
+        Vector3 mousePos = cam.ScreenToWorldPoint (new Vector3(Input.mousePosition.x, Input.mousePosition.y, cam.nearClipPlane));
         // The 0.8 factor and clamp keep the pan short of the full mouse position.
-        transform.position = new Vector3(Mathf.Clamp (mousDir.x * 0.8f, -15, 15), transform.position.y, transform.position.z);
+        transform.position = new Vector3(Mathf.Clamp (mousePos.x * 0.8f, -15, 15), transform.position.y, transform.position.z);
 	}
 }

@@ -97,14 +97,14 @@ public class PlayerCtrl : MonoBehaviour {
 
     void SpawnSoul(){
         GameObject soul = GameObject.Find("SpawnerGoodGuysR").GetComponent<Spawner>().prefab.GetComponent<GoodGuyAI>().soulPrefa;
-        Transform ss = Instantiate(soul).transform;
+        Transform newSoul = Instantiate(soul).transform;
         Vector3 randPos = transform.position;
-        ss.GetComponentInChildren<Animator>().speed*=2.0f;
+        newSoul.GetComponentInChildren<Animator>().speed*=2.0f;
         randPos.x+= UnityEngine.Random.Range(-1, 1f);
         randPos.y+= UnityEngine.Random.Range(0f, 2f);
-        ss.position = randPos;
+        newSoul.position = randPos;
         // Passing 0 faces right, so souls flip left or stay right.
-        MovementCtrl.RotateObj(ss, UnityEngine.Random.Range(0, 2) == 0 ? -1 : 0);
+        MovementCtrl.RotateObj(newSoul, UnityEngine.Random.Range(0, 2) == 0 ? -1 : 0);
     }
 
     void _ProcessAttackInput(){
@@ -128,9 +128,9 @@ public class PlayerCtrl : MonoBehaviour {
         if (PlayerPrefs.GetInt("highscore", 0) < ScoreManager.controller.GetSaveScore()){
             PlayerPrefs.SetInt("highscore", (int)ScoreManager.controller.GetSaveScore());
             PlayerPrefs.Save();
-            int plotMsg = PlotCtrl.AddRandomPlot();
+            int plotIndex = PlotCtrl.AddRandomPlot();
             // PlotCtrl.AddRandomPlot returns a number above 0 when a part was unlocked.
-            if (plotMsg > 0) GameObject.Find("PlotRecive").GetComponent<UnityEngine.UI.Text>().text = "You've discovered the " + plotMsg.ToString() + " part of the story";
+            if (plotIndex > 0) GameObject.Find("PlotRecive").GetComponent<UnityEngine.UI.Text>().text = "You've discovered the " + plotIndex.ToString() + " part of the story";
         }
         PlayerPrefs.Save();
 
